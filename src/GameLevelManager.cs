@@ -412,16 +412,16 @@ public class GameLevelManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Takes one hint if any are left, but goes on to give the hint even when the count is already
-    /// zero.
+    /// Takes one hint; with none left it gives no hint and returns false.
     /// </summary>
     public bool ShowHint()
     {
-        if (PlayerManager.Instance.Profile.HintsCount > 0)
+        if (PlayerManager.Instance.Profile.HintsCount <= 0)
         {
-            PlayerManager.Instance.Profile.HintsCount--;
-            PlayerManager.Instance.SaveGame();
+            return false;
         }
+        PlayerManager.Instance.Profile.HintsCount--;
+        PlayerManager.Instance.SaveGame();
 
         string[] solutions = GetSolutionsForActualLevelPart();
         if (solutions == null)
@@ -465,14 +465,13 @@ public class GameLevelManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Matches on a text prefix of the comma-joined id path, so the first solution that starts with
-    /// the player's path is chosen.
+    /// The first solution that starts with the player's path, matched by whole ids.
     /// </summary>
     private string GetSolutionForPlayer(string[] solutions)
     {
         foreach (string solution in solutions)
         {
-            if (solution.StartsWith(_playerPath))
+            if ((solution + ",").StartsWith(_playerPath + ","))
             {
                 return solution;
             }

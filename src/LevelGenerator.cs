@@ -93,9 +93,8 @@ public class LevelGenerator : MonoBehaviour {
         int minNodeId = GetMinNodeId();
         int maxNodeId = GetMaxNodeId();
         
-        // The integer Random.Range excludes its upper bound, so at most _maxEdgeCount - 1 edges
-        // are requested.
-        int edgeCount = Random.Range(_minEdgeCount, _maxEdgeCount);
+        // The upper bound gets +1 because the integer Random.Range excludes its maximum.
+        int edgeCount = Random.Range(_minEdgeCount, _maxEdgeCount + 1);
 
         List<Vector2> currentEdgesList = new List<Vector2>();
         //Create Edges

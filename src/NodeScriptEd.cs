@@ -18,14 +18,10 @@ public class NodeScriptEd : MonoBehaviour
 		SetText(VisitCountRequired.ToString(), _visitsTextMesh, solutionLayerId);
 	}
 
-	/// <summary>
-	/// Writes to the first TextMesh found in children, which Init fills with the id text.
-	/// </summary>
 	public void SetVisitRequirement(int value)
 	{
 		VisitCountRequired = value;
-		var visitText = GetComponentInChildren<TextMesh>();
-		visitText.text = VisitCountRequired.ToString();
+		_visitsTextMesh.text = VisitCountRequired.ToString();
 	}
 
 	private void SetText(string text, TextMesh mesh, int sortingLayerId)

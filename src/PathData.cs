@@ -1,3 +1,4 @@
+using Assets.Scripts;
 using UnityEngine;
 
 /// <summary>

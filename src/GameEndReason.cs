@@ -1,0 +1,5 @@
+public enum GameEndReason
+{
+    SUCCESS,
+    STAR_DESTROYED
+}

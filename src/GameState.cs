@@ -1,0 +1,8 @@
+public enum GameState
+{
+    STARTED,
+    PAUSED,
+    ENDED,
+    AdPause,
+    LevelPreview
+}

@@ -1,0 +1,6 @@
+public enum PathWalkerMode
+{
+    Once,
+    Loop,
+    PingPong
+}
