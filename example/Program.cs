@@ -24,7 +24,15 @@ public static class Program
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            Console.Write(execute(line));
+            // As the engine does, an error in a script is logged and the session goes on.
+            try
+            {
+                Console.Write(execute(line));
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+            }
         }
     }
 }

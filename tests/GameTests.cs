@@ -1,5 +1,5 @@
-using Assets.Scripts;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -15,14 +15,18 @@ public class GameTests : TestScene
         game.Execute("continue");
         Assert.Equal(GameState.STARTED, Level.State);
         game.Execute("hint");
+        Assert.True(Hinted(1));
         Walk(game, Level.LvlData.Solutions[0].Solutions[0]);
-        string screen = game.Execute("wait 1");
+        string screen = game.Execute("wait 2");
 
         Assert.Equal(GameEndReason.SUCCESS, Level.EndReason);
+        Assert.Equal(Level.LvlData.FinalCameraPosition, Camera.main.transform.position);
         Assert.Contains("Level complete! Rank: 3  Time: " + Level.ActualTime + "  Best time: " + Level.ActualTime, screen);
+        int time = Level.ActualTime;
         Restart();
         Assert.Contains("Stars: 3  Unlocked up to level 2", new GameConsole().Execute("level 3"));
         Assert.Equal(2, PlayerManager.Instance.Profile.HintsCount);
+        Assert.Equal(time, PlayerPrefs.GetInt("PLAYER_TIME_1"));
     }
 
     [Fact]
@@ -52,6 +56,22 @@ public class GameTests : TestScene
         Assert.DoesNotContain("Paused", game.Execute("esc"));
         game.Execute("wait 2");
         Assert.Equal(3, Level.ActualTime);
+    }
+
+    [Fact]
+    public void WithNoHintsLeftTheHintButtonPlaysAnAdThatRewardsOnlyWhenFinished()
+    {
+        var game = Play(1);
+        PlayerManager.Instance.Profile.HintsCount = 0;
+        Advertisement.NextResult = ShowResult.Skipped;
+        game.Execute("hint");
+        Assert.Equal(0, PlayerManager.Instance.Profile.HintsCount);
+        Assert.Equal(GameState.STARTED, Level.State);
+
+        Advertisement.NextResult = ShowResult.Finished;
+        Assert.Contains("Hints: " + Constants.HintRewardForAd, game.Execute("hint"));
+        Assert.Equal(GameState.STARTED, Level.State);
+        Assert.DoesNotContain(Level.Graph.NodeComponents.Keys, Hinted);
     }
 
     [Fact]

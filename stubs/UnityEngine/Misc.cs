@@ -81,12 +81,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Set(key, (long)value);
         public static void SetString(string key, string value) => Set(key, value);
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -200,7 +194,6 @@ namespace UnityEngine
         public bool useWorldSpace;
 
         public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-        public Vector3 GetPosition(int index) => _positions[index];
     }
 
     public static class SortingLayer
@@ -243,8 +236,8 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field)]
     public class FormerlySerializedAsAttribute : Attribute
     {
-        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
-
-        public string oldName { get; }
+        public FormerlySerializedAsAttribute(string oldName)
+        {
+        }
     }
 }

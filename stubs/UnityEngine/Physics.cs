@@ -102,8 +102,6 @@ namespace UnityEngine
         private const float PixelsPerUnit = 50;
         private static readonly Vector3 ScreenCenter = new Vector3(400, 300);
 
-        public bool orthographic = true;
-
         public static Camera main => GameObject.FindGameObjectsWithTag("MainCamera").FirstOrDefault()?.GetComponent<Camera>();
 
         public Ray ScreenPointToRay(Vector3 screenPoint)
