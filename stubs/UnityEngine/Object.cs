@@ -12,7 +12,7 @@ namespace UnityEngine
         internal bool _destroyed;
         private string _name;
 
-        public virtual string name { get => _name; set => _name = value; }
+        public string name { get => _name; set => _name = value; }
 
         // As in the engine, a destroyed object compares equal to null.
         public static bool operator ==(Object a, Object b)
@@ -112,7 +112,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
