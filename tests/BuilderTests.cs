@@ -7,8 +7,6 @@ using Object = UnityEngine.Object;
 /// <summary>The level builder's jobs, through the example's builder scene and commands.</summary>
 public class BuilderTests : TestScene
 {
-    private static LevelBuilder Builder => Object.FindObjectOfType<LevelBuilder>();
-
     [Fact]
     public void LoadAShippedLevelAndSolveEachPart()
     {

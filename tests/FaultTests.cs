@@ -39,7 +39,7 @@ public class FaultTests : TestScene
         Scenes.Set(generator, "_minEdgeCount", 4);
         Scenes.Set(generator, "_maxEdgeCount", 5);
         Scenes.Set(generator, "_maxIterations", 1);
-        var edges = Scenes.Get<Transform>(Object.FindObjectOfType<LevelBuilder>(), "_edgesContainer");
+        var edges = Scenes.Get<Transform>(Builder, "_edgesContainer");
         var counts = Enumerable.Range(0, 30).Select(_ =>
         {
             builder.Execute("generate");

@@ -7,8 +7,6 @@ using Object = UnityEngine.Object;
 /// <summary>The rules that the jobs rest on, through the real classes in the example's scenes.</summary>
 public class RuleTests : TestScene
 {
-    private static LevelBuilder Builder => Object.FindObjectOfType<LevelBuilder>();
-
     private static void FinishIn(int seconds, bool save = false)
     {
         typeof(GameLevelManager).GetProperty(nameof(GameLevelManager.ActualTime)).SetValue(Level, seconds);

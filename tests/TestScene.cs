@@ -36,6 +36,8 @@ public abstract class TestScene : IDisposable
 
     protected static GameLevelManager Level => Object.FindObjectOfType<GameLevelManager>();
 
+    protected static LevelBuilder Builder => Object.FindObjectOfType<LevelBuilder>();
+
     protected static NodeComponent Star(int id) => Level.Graph.NodeComponents[id];
 
     protected static bool Hinted(int id) => Star(id).transform.GetChild(2).gameObject.activeSelf;
