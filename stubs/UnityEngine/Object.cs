@@ -10,9 +10,8 @@ namespace UnityEngine
     public class Object
     {
         internal bool _destroyed;
-        private string _name;
 
-        public string name { get => _name; set => _name = value; }
+        public string name { get; set; }
 
         // As in the engine, a destroyed object compares equal to null.
         public static bool operator ==(Object a, Object b)
