@@ -31,6 +31,8 @@ public class GameConsole
         switch (words.FirstOrDefault())
         {
             case "level" when words.Length == 2:
+                // A menu has a button only for a level that has a file.
+                if (Resources.Load(Constants.LevelNameUrlPart + int.Parse(words[1])) == null) return "no level " + words[1] + Environment.NewLine;
                 Object.FindObjectOfType<MainMenuManager>()?.SelectLevel(int.Parse(words[1]));
                 Frames(2);
                 break;
@@ -83,7 +85,10 @@ public class GameConsole
         for (int i = 0; i < count; i++) Engine.Frame(FrameTime);
     }
 
-    /// <summary>The texts on the screen, then each star and the star the player stands on.</summary>
+    /// <summary>
+    /// The texts on the screen, then each shown star with its position, each shown edge (lit or dim,
+    /// closed while its moving stars are away), the final picture and the star the player stands on.
+    /// </summary>
     public static string Screen()
     {
         var screen = new StringBuilder();
@@ -93,15 +98,24 @@ public class GameConsole
         }
         var glm = Object.FindObjectOfType<GameLevelManager>();
         if (glm?.Graph.NodeComponents == null) return screen.ToString();
-        foreach (var star in glm.Graph.NodeComponents.Values.OrderBy(star => star.Id))
+        foreach (var star in glm.Graph.NodeComponents.Values.Where(star => star.gameObject.activeInHierarchy).OrderBy(star => star.Id))
         {
             var label = star.transform.GetChild(0).gameObject;
             screen.Append("star " + star.Id + ": " + (label.activeSelf ? label.GetComponent<TextMesh>().text : "-"));
             if (star.transform.GetChild(1).gameObject.activeSelf) screen.Append(" enabled");
             if (star.IsLocked()) screen.Append(" locked");
             if (star.transform.GetChild(2).gameObject.activeSelf) screen.Append(" hinted");
-            screen.AppendLine();
+            var position = star.transform.position;
+            screen.AppendLine(string.Format(CultureInfo.InvariantCulture, " at ({0:0.##}, {1:0.##})", position.x, position.y));
         }
+        foreach (var edge in glm.Graph._edges.Where(edge => edge.Value.gameObject.activeInHierarchy).OrderBy(edge => edge.Key))
+        {
+            bool lit = edge.Value.GetComponent<LineRenderer>().startColor.Equals(Constants.EdgeColorEnabled);
+            screen.AppendLine("edge " + edge.Key + ": " + edge.Value.Data.Node1 + "-" + edge.Value.Data.Node2
+                + (lit ? " lit" : " dim") + (edge.Value.Disabled ? " closed" : ""));
+        }
+        var finalPicture = Object.FindObjectOfType<LevelFinishComponent>();
+        if (finalPicture != null) screen.AppendLine("final picture: " + finalPicture.transform.childCount + " lines");
         if (Object.FindObjectOfType<PlayerScript>() != null) screen.AppendLine("player on star " + glm.ActualNodeId);
         screen.AppendLine("camera at " + Camera.main.transform.position);
         return screen.ToString();

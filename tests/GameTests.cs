@@ -22,6 +22,7 @@ public class GameTests : TestScene
         Assert.Equal(GameEndReason.SUCCESS, Level.EndReason);
         Assert.Equal(Level.LvlData.FinalCameraPosition, Camera.main.transform.position);
         Assert.Contains("Level complete! Rank: 3  Time: " + Level.ActualTime + "  Best time: " + Level.ActualTime, screen);
+        Assert.Contains("final picture: " + Level.LvlData.FinalGraph.Edges.Length + " lines", screen);
         int time = Level.ActualTime;
         Restart();
         Assert.Contains("Stars: 3  Unlocked up to level 2", new GameConsole().Execute("level 3"));
@@ -34,7 +35,9 @@ public class GameTests : TestScene
     {
         var game = Play(1);
         Walk(game, "0,3,1,3");
-        Assert.Contains("A star was destroyed!", game.Execute("wait 1"));
+        string screen = game.Execute("wait 1");
+        Assert.Contains("A star was destroyed!", screen);
+        Assert.DoesNotContain("star 0:", screen);
         Assert.Equal(GameEndReason.STAR_DESTROYED, Level.EndReason);
 
         game.Execute("menu");
@@ -88,6 +91,7 @@ public class GameTests : TestScene
         var game = new GameConsole();
         game.Execute("level 2");
         Assert.Null(Level);
+        Assert.StartsWith("no level 4", game.Execute("level 4"));
         game.Execute("level 1");
         Assert.Equal(1, Level.LvlData.Id);
     }

@@ -50,7 +50,7 @@ public class StarTests : TestScene
         Assert.Equal(Star(2).transform.position, player.position);
         Assert.NotEqual(before, player.position);
 
-        game.Execute("wait 2.5");
+        Assert.Contains("edge 3: 2-3 lit" + System.Environment.NewLine, game.Execute("wait 2.5"));
         Assert.False(edge.Disabled);
         game.Execute("click 3");
         Assert.Equal(GameEndReason.SUCCESS, Level.EndReason);
