@@ -32,8 +32,9 @@ public class GameConsole
         {
             case "level" when words.Length == 2:
                 // A menu has a button only for a level that has a file.
-                if (Resources.Load(Constants.LevelNameUrlPart + int.Parse(words[1])) == null) return "no level " + words[1] + Environment.NewLine;
-                Object.FindObjectOfType<MainMenuManager>()?.SelectLevel(int.Parse(words[1]));
+                int levelId = int.Parse(words[1]);
+                if (Resources.Load(Constants.LevelNameUrlPart + levelId) == null) return "no level " + levelId + Environment.NewLine;
+                Object.FindObjectOfType<MainMenuManager>()?.SelectLevel(levelId);
                 Frames(2);
                 break;
             case "click" when words.Length == 2:
@@ -108,11 +109,11 @@ public class GameConsole
             var position = star.transform.position;
             screen.AppendLine(string.Format(CultureInfo.InvariantCulture, " at ({0:0.##}, {1:0.##})", position.x, position.y));
         }
-        foreach (var edge in glm.Graph._edges.Where(edge => edge.Value.gameObject.activeInHierarchy).OrderBy(edge => edge.Key))
+        foreach (var edge in glm.Graph._edges.Values.Where(edge => edge.gameObject.activeInHierarchy).OrderBy(edge => edge.Data.Id))
         {
-            bool lit = edge.Value.GetComponent<LineRenderer>().startColor.Equals(Constants.EdgeColorEnabled);
-            screen.AppendLine("edge " + edge.Key + ": " + edge.Value.Data.Node1 + "-" + edge.Value.Data.Node2
-                + (lit ? " lit" : " dim") + (edge.Value.Disabled ? " closed" : ""));
+            bool lit = edge.GetComponent<LineRenderer>().startColor.Equals(Constants.EdgeColorEnabled);
+            screen.AppendLine("edge " + edge.Data.Id + ": " + edge.Data.Node1 + "-" + edge.Data.Node2
+                + (lit ? " lit" : " dim") + (edge.Disabled ? " closed" : ""));
         }
         var finalPicture = Object.FindObjectOfType<LevelFinishComponent>();
         if (finalPicture != null) screen.AppendLine("final picture: " + finalPicture.transform.childCount + " lines");
