@@ -51,11 +51,12 @@ public class CameraController : MonoBehaviour
 			_actualGraphScale += _scaleSpeed*Time.deltaTime;
 			_graphContainer.localScale= new Vector3(_actualGraphScale,_actualGraphScale,1);
 			_actualTime += Time.deltaTime;
-			// The last frame can overshoot, so rotation is set to the exact target; position and
-			// scale are not.
+			// The last frame can overshoot, so rotation is set to the exact target and kept for
+			// the next move; position and scale are not.
 			if (_actualTime >= _travelTime)
 			{
-				SetRotation(_tragetRotation);
+				_actualRotation = _tragetRotation;
+				SetRotation(_actualRotation);
 				_shouldCameraMove = false;
 				_actualTime = 0;
 				if (CameraMovemendEnd != null)

@@ -412,7 +412,8 @@ public class GameLevelManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Takes one hint; with none left it gives no hint and returns false.
+    /// Takes one hint only when it suggests a move; with none left it gives no hint and returns
+    /// false.
     /// </summary>
     public bool ShowHint()
     {
@@ -420,8 +421,6 @@ public class GameLevelManager : MonoBehaviour
         {
             return false;
         }
-        PlayerManager.Instance.Profile.HintsCount--;
-        PlayerManager.Instance.SaveGame();
 
         string[] solutions = GetSolutionsForActualLevelPart();
         if (solutions == null)
@@ -438,6 +437,8 @@ public class GameLevelManager : MonoBehaviour
         }
 
         int nodeIdToHint = GetSuggestedNodeId(playersSolution);
+        PlayerManager.Instance.Profile.HintsCount--;
+        PlayerManager.Instance.SaveGame();
         _grahpComponent.NodeComponents[nodeIdToHint].SuggestMove();
         return true;
     }

@@ -51,6 +51,13 @@ public class LevelBuilder : MonoBehaviour {
 
     public void LoadLevel() {
         Debug.Log("Load Level - START");
+        // The resource path is built from the id with an underscore, while SetLevelId builds the
+        // name with a hyphen; the two are separate strings. With no file the scene stays as it is.
+        TextAsset textAsset = (TextAsset) Resources.Load("Levels/level_" + _levelId);
+        if (textAsset == null) {
+            Debug.Log("Load Level - no level file for id " + _levelId);
+            return;
+        }
         // Every container is emptied first, so loading twice never leaves two copies of a node or
         // edge.
         ClearLevelGameObjects(_nodesContainer);
@@ -59,9 +66,6 @@ public class LevelBuilder : MonoBehaviour {
         ClearLevelGameObjects(_finalGraphContainer);
         ClearLevelGameObjects(_pathsContainer);
 
-        // The resource path is built from the id with an underscore, while SetLevelId builds the
-        // name with a hyphen; the two are separate strings.
-        TextAsset textAsset = (TextAsset) Resources.Load("Levels/level_" + _levelId);
         _levelData = JsonUtility.FromJson<LevelData>(textAsset.text);
 
         _levelName = _levelData.Name;

@@ -12,6 +12,8 @@ public class BuilderTests : TestScene
     {
         var builder = new BuilderConsole();
         builder.Execute("load 2");
+        // A level id with no file leaves the loaded level in the scene.
+        Assert.Contains("edge 500: 4-5", builder.Execute("load 4"));
         string output = builder.Execute("solve");
         Assert.Contains("part 0: Solutions: 2, DeadEnds: 4", output);
         Assert.Contains("part 1: Solutions: 8, DeadEnds: 16", output);
