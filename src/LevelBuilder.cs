@@ -54,10 +54,7 @@ public class LevelBuilder : MonoBehaviour {
         // The resource path is built from the id with an underscore, while SetLevelId builds the
         // name with a hyphen; the two are separate strings. With no file the scene stays as it is.
         TextAsset textAsset = (TextAsset) Resources.Load("Levels/level_" + _levelId);
-        if (textAsset == null) {
-            Debug.Log("Load Level - no level file for id " + _levelId);
-            return;
-        }
+        if (textAsset == null) return;
         // Every container is emptied first, so loading twice never leaves two copies of a node or
         // edge.
         ClearLevelGameObjects(_nodesContainer);
