@@ -210,12 +210,12 @@ public class GameLevelManager : MonoBehaviour
     private void LoadLevel()
     {
         int selectedLevelId = 0;
-        if (PlayerPrefs.HasKey("SelectedLevelId"))
+        if (PlayerPrefs.HasKey(Constants.SelectedLevelPrefsKey))
         {
-            selectedLevelId = PlayerPrefs.GetInt("SelectedLevelId");
+            selectedLevelId = PlayerPrefs.GetInt(Constants.SelectedLevelPrefsKey);
         }
 
-        var textAsset = (TextAsset)Resources.Load("Levels/level_" + selectedLevelId);
+        var textAsset = (TextAsset)Resources.Load(Constants.LevelNameUrlPart + selectedLevelId);
         LvlData = JsonUtility.FromJson<LevelData>(textAsset.text);
     }
 

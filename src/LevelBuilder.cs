@@ -53,7 +53,7 @@ public class LevelBuilder : MonoBehaviour {
         Debug.Log("Load Level - START");
         // The resource path is built from the id with an underscore, while SetLevelId builds the
         // name with a hyphen; the two are separate strings. With no file the scene stays as it is.
-        TextAsset textAsset = (TextAsset) Resources.Load("Levels/level_" + _levelId);
+        TextAsset textAsset = (TextAsset) Resources.Load(Constants.LevelNameUrlPart + _levelId);
         if (textAsset == null) return;
         // Every container is emptied first, so loading twice never leaves two copies of a node or
         // edge.
