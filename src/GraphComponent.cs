@@ -103,8 +103,7 @@ public class GraphComponent : MonoBehaviour
         GameObject edgeObj = Instantiate(_edgePrefab, _edgeContainer.transform);
         EdgeComponent edgeComponent = edgeObj.GetComponent<EdgeComponent>();
         edgeComponent.SetUp(startNode, endNode, edgeData);
-        // Returns the same component that was just set up.
-        return edgeObj.GetComponent<EdgeComponent>();
+        return edgeComponent;
     }
 
     /// <summary>

@@ -195,15 +195,13 @@ public class LevelSoutionFinder{
 	/// </summary>
 	public LevelSolution FindSolutions(int maxStepCount)
 	{
-		var restrictedMaxStepCount = maxStepCount;
-
 		var actualMovesCount=0;
-		while (Solution.Count>0 && actualMovesCount < restrictedMaxStepCount)
+		while (Solution.Count>0 && actualMovesCount < maxStepCount)
 		{
 			NextStep();
 			actualMovesCount++;
 		}
-		if (restrictedMaxStepCount == actualMovesCount)
+		if (maxStepCount == actualMovesCount)
 		{
 			_levelSolution.MaxStepCountReached = true;
 		}
