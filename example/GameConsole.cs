@@ -109,7 +109,7 @@ public class GameConsole
             var position = star.transform.position;
             screen.AppendLine(string.Format(CultureInfo.InvariantCulture, " at ({0:0.##}, {1:0.##})", position.x, position.y));
         }
-        foreach (var edge in glm.Graph._edges.Values.Where(edge => edge.gameObject.activeInHierarchy).OrderBy(edge => edge.Data.Id))
+        foreach (var edge in glm.Graph.Edges.Values.Where(edge => edge.gameObject.activeInHierarchy).OrderBy(edge => edge.Data.Id))
         {
             bool lit = edge.GetComponent<LineRenderer>().startColor.Equals(Constants.EdgeColorEnabled);
             screen.AppendLine("edge " + edge.Data.Id + ": " + edge.Data.Node1 + "-" + edge.Data.Node2

@@ -27,7 +27,7 @@ public class GraphComponent : MonoBehaviour
     private GameLevelManager _levelManager;
     private PlayerScript _player;
 
-    public Dictionary<int, EdgeComponent> _edges { get; private set; }
+    public Dictionary<int, EdgeComponent> Edges { get; private set; }
     public Dictionary<int, NodeComponent> NodeComponents { get; private set; }
 
     public void LoadGraph(LevelData levelData, PlayerScript player, GameLevelManager levelManager)
@@ -64,13 +64,13 @@ public class GraphComponent : MonoBehaviour
     private void CreateEdges(EdgeData[] edgeData)
     {
         _adjacentEdges = new Dictionary<int, List<EdgeComponent>>();
-        _edges = new Dictionary<int, EdgeComponent>();
+        Edges = new Dictionary<int, EdgeComponent>();
         foreach (EdgeData edge in edgeData)
         {
             EdgeComponent edgeComponent = CreateAndSetUpEdge(NodeComponents[edge.Node1], NodeComponents[edge.Node2], edge);
             AddEdgeToNode(edge.Node1, edgeComponent);
             AddEdgeToNode(edge.Node2, edgeComponent);
-            _edges.Add(edge.Id, edgeComponent);
+            Edges.Add(edge.Id, edgeComponent);
 
             if (edge.DisabledAtStart)
             {
@@ -161,9 +161,9 @@ public class GraphComponent : MonoBehaviour
             MovingNodeTrigger movingNodeTrigger = pathCollider.GetComponent<MovingNodeTrigger>();
             movingNodeTrigger.targetEdgeId = pathColliderData.TargetEdgeId;
             movingNodeTrigger.walker = pathWalker;
-            // Requires TargetEdgeId to be an id that exists in _edges, so edges have to be created
+            // Requires TargetEdgeId to be an id that exists in Edges, so edges have to be created
             // before paths.
-            _edges[movingNodeTrigger.targetEdgeId].RegisterMovableNode();
+            Edges[movingNodeTrigger.targetEdgeId].RegisterMovableNode();
         }
     }
 
@@ -212,7 +212,7 @@ public class GraphComponent : MonoBehaviour
 
     private void DeselectAllEdges()
     {
-        foreach (EdgeComponent edgeComponent in _edges.Values)
+        foreach (EdgeComponent edgeComponent in Edges.Values)
         {
             edgeComponent.Deactivate();
         }
@@ -258,7 +258,7 @@ public class GraphComponent : MonoBehaviour
     /// </summary>
     private bool IsEdgeEnabled(int node1, int node2)
     {
-        foreach (EdgeComponent edge in _edges.Values)
+        foreach (EdgeComponent edge in Edges.Values)
         {
             if ((edge.Data.Node1 == node1 && edge.Data.Node2 == node2) ||
                 (edge.Data.Node1 == node2 && edge.Data.Node2 == node1))

@@ -157,10 +157,10 @@ public class LevelBuilder : MonoBehaviour {
     }
 
     private void CreatePart(LevelPartData partData) {
-        GameObject pathContainerObject = GameObject.Instantiate(_partPrefab, _partsContainer);
-        PartScriptEd partScript = pathContainerObject.GetComponent<PartScriptEd>();
+        GameObject partObject = GameObject.Instantiate(_partPrefab, _partsContainer);
+        PartScriptEd partScript = partObject.GetComponent<PartScriptEd>();
         partScript.Init(partData);
-        pathContainerObject.name = partData.Id.ToString();
+        partObject.name = partData.Id.ToString();
         
         _partMap?.Add(partData.Id, partScript);
     }
@@ -419,7 +419,7 @@ public class LevelBuilder : MonoBehaviour {
 
     private PathCollisionAreaData[] ConvertColliders(GameObject parent) {
         BoxCollider2D[] colliders = parent.GetComponentsInChildren<BoxCollider2D>();
-        PathCollisionAreaData[] pathDatas = new PathCollisionAreaData[colliders.Length];
+        PathCollisionAreaData[] colliderDatas = new PathCollisionAreaData[colliders.Length];
 
         int counter = 0;
         foreach (BoxCollider2D collider in colliders) {
@@ -429,11 +429,11 @@ public class LevelBuilder : MonoBehaviour {
                 Size = collider.size,
                 TargetEdgeId = movingNodeTrigger.targetEdgeId,
             };
-            pathDatas[counter] = data;
+            colliderDatas[counter] = data;
             counter++;
         }
 
-        return pathDatas;
+        return colliderDatas;
     }
 
     public void AddNode() {

@@ -144,12 +144,12 @@ public class LevelSoutionFinder{
 	}
 	private void NextStep()
 	{
-		var actualNodeId = GetNextNodeId();
-		if (actualNodeId >= 0)
+		var nextNodeId = GetNextNodeId();
+		if (nextNodeId >= 0)
 		{
-			Solution.Add(actualNodeId);
-			RequiredNodeVisits[actualNodeId]--;
-			ActualNodeId = actualNodeId;
+			Solution.Add(nextNodeId);
+			RequiredNodeVisits[nextNodeId]--;
+			ActualNodeId = nextNodeId;
 			_returned = false;
 		}
 		else

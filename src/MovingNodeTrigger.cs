@@ -13,7 +13,7 @@ public class MovingNodeTrigger : MonoBehaviour
     {
         if (IsWalkerStar(other))
         {
-            FindObjectOfType<GraphComponent>()._edges[targetEdgeId].Enable(walker.targetNodeId);
+            FindObjectOfType<GraphComponent>().Edges[targetEdgeId].Enable(walker.targetNodeId);
         }
     }
 
@@ -21,7 +21,7 @@ public class MovingNodeTrigger : MonoBehaviour
     {
         if (IsWalkerStar(other))
         {
-            FindObjectOfType<GraphComponent>()._edges[targetEdgeId].Disable(walker.targetNodeId);
+            FindObjectOfType<GraphComponent>().Edges[targetEdgeId].Disable(walker.targetNodeId);
         }
     }
 

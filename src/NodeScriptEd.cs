@@ -13,9 +13,9 @@ public class NodeScriptEd : MonoBehaviour
 	{
 		Id = id;
 		VisitCountRequired = visitCountRequired;
-		var solutionLayerId = SortingLayer.NameToID("Star");
-		SetText(Id.ToString(), _idTextMesh, solutionLayerId);
-		SetText(VisitCountRequired.ToString(), _visitsTextMesh, solutionLayerId);
+		var starLayerId = SortingLayer.NameToID("Star");
+		SetText(Id.ToString(), _idTextMesh, starLayerId);
+		SetText(VisitCountRequired.ToString(), _visitsTextMesh, starLayerId);
 	}
 
 	public void SetVisitRequirement(int value)

@@ -46,7 +46,7 @@ public class PathWalker : MonoBehaviour
         Vector3 position = _path.GetPoint(_progress);
         bool carriesPlayer = _glm.ActualNodeId == targetNodeId && !_player.IsMoving();
         _target.position = position;
-        foreach (EdgeComponent edge in _graph._edges.Values)
+        foreach (EdgeComponent edge in _graph.Edges.Values)
         {
             if (edge.Data.Node1 == targetNodeId || edge.Data.Node2 == targetNodeId)
             {

@@ -61,7 +61,7 @@ public class RuleTests : TestScene
     public void AnEdgeWithTwoAreasOpensWhenBothHoldTheStarAndClosesOnTheFirstExit()
     {
         Play(3);
-        var edge = Level.Graph._edges[3];
+        var edge = Level.Graph.Edges[3];
         edge.RegisterMovableNode();
         edge.Enable(2);
         Assert.True(edge.Disabled);

@@ -39,7 +39,7 @@ public class StarTests : TestScene
     public void AMovingStarOpensItsEdgeInsideTheAreaAndCarriesThePlayer()
     {
         var game = Play(3);
-        var edge = Level.Graph._edges[3];
+        var edge = Level.Graph.Edges[3];
         game.Execute("click 1");
         game.Execute("click 2");
         Vector3 before = Level.Graph.NodeComponents[2].transform.position;
